@@ -97,7 +97,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
 
         private static LicenseManager ObterLicenseManager()
         {
-            string address = "203.0.113.10";
+            string address = Properties.Settings.Default.EnderecoServidorLicenca;
             int port = 1077;
 
             return new LicenseManager(address, port, 100);

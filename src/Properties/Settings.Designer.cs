@@ -12,5 +12,14 @@ namespace SoltaNix.Desktop.Neurotec.V3.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("127.0.0.1")]
+        public string EnderecoServidorLicenca {
+            get {
+                return ((string)(this["EnderecoServidorLicenca"]));
+            }
+        }
     }
 }
