@@ -17,16 +17,6 @@ namespace SoltaNix.Base.Biometria
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.toolStripLabel1 = new System.Windows.Forms.ToolStripLabel();
             this.labelMensagem = new System.Windows.Forms.Label();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo1)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo3)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo4)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo5)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo6)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo7)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo8)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo9)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo10)).BeginInit();
             this.toolStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -149,16 +139,6 @@ namespace SoltaNix.Base.Biometria
             this.MaximizeBox = false;
             this.Name = "FormBaseBiometria";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo1)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo3)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo4)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo5)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo6)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo7)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo8)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo9)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBoxDedo10)).EndInit();
             this.toolStrip1.ResumeLayout(false);
             this.toolStrip1.PerformLayout();
             this.ResumeLayout(false);
