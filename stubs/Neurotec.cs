@@ -118,7 +118,7 @@ namespace Neurotec.Devices
 
     public class NDeviceManager
     {
-        public const string ScannerVariable = "NEUROTEC_SCANNER_IMAGE";
+        private const string ScannerVariable = "NEUROTEC_SCANNER_IMAGE";
 
         public IList<NDevice> Devices
         {
