@@ -28,8 +28,8 @@ namespace SoltaNix.Desktop.Neurotec.V3
                 {
                     if (item.StartTime < Process.GetCurrentProcess().StartTime)
                     {
-                        item.Close();
                         item.Kill();
+                        item.Close();
                     }
                 }
             }
@@ -134,8 +134,9 @@ namespace SoltaNix.Desktop.Neurotec.V3
                 formulario = new FormCadastro(Guid.NewGuid(), oLicenseManager, idEquipamento, idDedo, listqualidade, produto);
                 Application.Run(formulario);
             }
-            catch (Exception)
+            catch (Exception erro)
             {
+                Helpers.LogTxt("AbrirCadastramento", erro.Message);
                 return;
             }
             finally
