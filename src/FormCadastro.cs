@@ -101,8 +101,8 @@ namespace SoltaNix.Desktop.Neurotec.V3
                 PopularDedo(_dedoSelecionado.Value);
 
                 Globals._ISCADASTRADO = true;
-                Globals._DEDO_SELECIONADO = Helpers.ObterDescricaoDedo((int)_dedoSelecionado.Value);
-                Globals._ID_DEDO_SELECIONADO = (int)_dedoSelecionado.Value;
+                Globals._DEDO_SELECIONADO = Helpers.ObterDescricaoDedo(_dedoSelecionado.Value);
+                Globals._ID_DEDO_SELECIONADO = _dedoSelecionado.Value;
                 Globals._REQUEST = _request;
                 Globals._TEMPLATE = template;
                 Globals._WSQ = wsq;
@@ -293,7 +293,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
 
                 Base.Biometria.Helpers.LogTxt("FormCadastro_Load", log);
 
-                Logar(ex.Message.ToString());
+                Logar(ex.Message);
                 EncerrarSistema(false);
                 return;
             }
@@ -317,7 +317,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
 
                 Base.Biometria.Helpers.LogTxt("FormCadastro_Load", log);
 
-                Logar(ex.Message.ToString());
+                Logar(ex.Message);
                 EncerrarSistema(false);
                 return;
             }
@@ -355,14 +355,14 @@ namespace SoltaNix.Desktop.Neurotec.V3
 
                 Base.Biometria.Helpers.LogTxt("FormCadastro_Load", log);
 
-                Logar(ex.Message.ToString());
+                Logar(ex.Message);
                 EncerrarSistema(false);
                 return;
             }
 
             if (_dedoSelecionado != null)
             {
-                SelecionarDedo((int)_dedoSelecionado.Value);
+                SelecionarDedo(_dedoSelecionado.Value);
             }
             else
             {
