@@ -34,9 +34,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
                 }
             }
 
-            string baseUrl = string.Empty;
-            string currentVersion = string.Empty;
-            currentVersion = GetPublishedVersion();
+            string currentVersion = GetPublishedVersion();
 
             //Busca os parâmetros enviados
             string[] parametros = Environment.GetCommandLineArgs();
@@ -49,7 +47,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
             }
 
             #region Start OWIN host
-            baseUrl = "http://localhost:9123/";
+            string baseUrl = "http://localhost:9123/";
             try
             {
                 using (WebApp.Start<Startup>(url: baseUrl))
