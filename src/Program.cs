@@ -110,8 +110,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
                 idDedo = null;
             }
 
-            //Variável para verificação da qualidade do template
-            var listqualidade = new System.Collections.Generic.List<int>();
+            var dedosSelecionados = new System.Collections.Generic.List<int>();
 
             LicenseManager oLicenseManager = null;
             try
@@ -129,7 +128,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
             {
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
-                formulario = new FormCadastro(Guid.NewGuid(), oLicenseManager, idEquipamento, idDedo, listqualidade, produto);
+                formulario = new FormCadastro(Guid.NewGuid(), oLicenseManager, idEquipamento, idDedo, dedosSelecionados, produto);
                 Application.Run(formulario);
             }
             catch (Exception erro)
