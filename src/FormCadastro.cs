@@ -195,7 +195,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
         public string Criptografar(string entrada)
         {
             //Cria uma instancia sobre o algoritimo de criptografia, nesse caso o TrippleDES
-            TripleDESCryptoServiceProvider TDepCryptoServiceProvider = new TripleDESCryptoServiceProvider();
+            TripleDESCryptoServiceProvider tripleDesCryptoServiceProvider = new TripleDESCryptoServiceProvider();
 
             //Cria uma instancia para clacular o MD5 CheckSum, pois o CryproServiceProvider sempre nenessita de parametros
             //MD5 do licenceado
@@ -203,17 +203,17 @@ namespace SoltaNix.Desktop.Neurotec.V3
             MD5CryptoServiceProvider md5CryptoServiceProvider = new MD5CryptoServiceProvider();
 
             //Informa qual string sera convertida em MD5 CheckSum
-            TDepCryptoServiceProvider.Key = md5CryptoServiceProvider.ComputeHash(Encoding.ASCII.GetBytes(md5Licenciado));
+            tripleDesCryptoServiceProvider.Key = md5CryptoServiceProvider.ComputeHash(Encoding.ASCII.GetBytes(md5Licenciado));
 
-            TDepCryptoServiceProvider.Mode = CipherMode.ECB;
+            tripleDesCryptoServiceProvider.Mode = CipherMode.ECB;
 
             //Cria uma interface para executar a encriptação
-            ICryptoTransform ITransform = TDepCryptoServiceProvider.CreateEncryptor();
+            ICryptoTransform transform = tripleDesCryptoServiceProvider.CreateEncryptor();
 
             byte[] toEncryptArray = Encoding.ASCII.GetBytes(entrada);
 
             //Retorna o valor convertido
-            return Convert.ToBase64String(ITransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length));
+            return Convert.ToBase64String(transform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length));
         }
 
         private int GetScannersList()
