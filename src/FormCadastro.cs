@@ -57,7 +57,7 @@ namespace SoltaNix.Desktop.Neurotec.V3
 
         private void pictureBoxDedo_Click(object sender, EventArgs e)
         {
-            var pictureBox = ((PictureBox)sender);
+            var pictureBox = (PictureBox)sender;
             int value = Convert.ToInt32(pictureBox.Name.Replace("pictureBoxDedo", ""));
             bool enable = pictureBox.Cursor == Cursors.Hand;
 
